@@ -96,11 +96,11 @@ namespace plcsim
     public class IOref_int : IOref<IO_int> {
         public short defaultValue;
 
-        public IOref_int() : base() {}
-        public IOref_int(Action modified) : base(modified) {}
+        public IOref_int() : base() { valuechange = valueChanged; }
+        public IOref_int(Action modified) : base(modified) { valuechange = valueChanged; }
 
         /// <summary>
-        /// Nothing in this class calls this method.
+        /// Called through valuechange when the referenced value changes.
         /// </summary>
         void valueChanged() { OnPropertyChanged("Value"); }
 

@@ -218,8 +218,8 @@ namespace plcsim
 				// Checked again on release because it may have changed since the press.
 				if (Sim.AllowRunUIchange)
 				{
-					// Any mode other than Stop switches to Stop; only Stop switches to Run.
-					Sim.Run = Sim.Run == PLCsim.runModes.Stop ? PLCsim.runModes.Run : PLCsim.runModes.Stop;
+					// Any mode other than stop switches to stop; only stop switches to simulate.
+					Sim.Run = Sim.Run == PLCsim.runModes.stop ? PLCsim.runModes.simulate : PLCsim.runModes.stop;
 				}
 			}
 		}

@@ -51,7 +51,7 @@ namespace plcsim
             if( owner.Selected == null )
                 Enable = false;
             else
-                Enable = owner.List.IndexOf( owner.Selected ) < owner.List.Count - 2;
+                Enable = owner.List.IndexOf( owner.Selected ) < owner.List.Count - 1;
         }
     }
 }

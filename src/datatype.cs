@@ -1,4 +1,3 @@
-using Siemens.Simatic.Simulation.Runtime;
 using DrasaRia.PLFile;
 
 namespace plcsim
