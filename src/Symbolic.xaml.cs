@@ -16,14 +16,7 @@ namespace plcsim
 			: base(Sim)
 		{
 			InitializeComponent();
-			owner = Owner;
 			grid.ItemsSource = list;
-		}
-
-		pou owner;
-		public pou Owner
-		{
-			get { return owner; }
 		}
 	}
 }
