@@ -11,9 +11,12 @@ namespace plcsim.example
     /// </summary>
     public class ExampleSim : PLCsim
     {
-        public ExampleSim(string init)
+        private string ioConfig;
+
+        public ExampleSim(string init, string IOconfig)
             : base(IntPtr.Zero)
         {
+            ioConfig = IOconfig;
             Cultures = new List<CultureInfo> { CultureInfo.InvariantCulture };
             Init(init);
             Current_transferRoutine = new StandInPLC(this);
@@ -22,6 +25,15 @@ namespace plcsim.example
         public override void trySetRunMode(runModes runMode)
         {
             setRunMode(runMode, true);
+        }
+
+        /// <summary>
+        /// The hardware the PLC reports: each slot in order is an optional module id and an
+        /// optional block, e.g. "module{0 8 0 8} {} module{8 8 8 8}".
+        /// </summary>
+        public override string IOConfig()
+        {
+            return ioConfig;
         }
 
         /// <summary>
@@ -37,7 +49,9 @@ namespace plcsim.example
         public static void Main(string[] args)
         {
             Application app = new Application();
-            ExampleSim sim = new ExampleSim(args.Length > 0 ? args[0] : "_ADVANCED_ _HWCONFIG_{4}");
+            ExampleSim sim = new ExampleSim(args.Length > 0 ? args[0] : "_ADVANCED_ _HWCONFIG_{4} StandIn", args.Length > 1 ? args[1] : "");
+            // Run starts as simulate before anything was started; the Run button then starts it.
+            sim.setRunMode(runModes.stop, true);
             sim.fileNew();
             sim.openWnd();
 
@@ -47,9 +61,24 @@ namespace plcsim.example
             {
                 if (sim.Run == runModes.simulate)
                 {
-                    sim.isSimulating = true;
-                    sim.simulate(timer.Interval.TotalSeconds);
-                    sim.isSimulating = false;
+                    try
+                    {
+                        sim.isSimulating = true;
+                        try
+                        {
+                            sim.simulate(timer.Interval.TotalSeconds);
+                        }
+                        finally
+                        {
+                            sim.isSimulating = false;
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        // A failing program stops the simulation, which waits for isSimulating.
+                        sim.setRunMode(runModes.stop, true);
+                        sim.DisplayException(e);
+                    }
                 }
             };
             timer.Start();
