@@ -864,6 +864,10 @@ namespace plcsim
                     dataArea area = (dataArea)Enum.Parse(typeof(dataArea), f.readId());
                     uint nr = f.readUI32();
 
+                    // An unknown type is already recorded by getDatatype.
+                    if (type == null)
+                        return null;
+
                     foreach (physicalIOgenerator gen in IO_generator)
                     {
                         IO io = gen.getIO(type, area, nr);
