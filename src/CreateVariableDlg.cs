@@ -42,6 +42,9 @@ namespace plcsim
 			// The type menu starts on the requested type; findRelatedIO matches I/O against
 			// selType, not type.
 			selType = type = Type;
+			// The fields raise nothing, and the data context is already set.
+			OnPropertyChanged("SelType");
+			OnPropertyChanged("Type");
 
 			// The requested type always comes first. The t != Type check keeps it from being
 			// listed twice.
