@@ -80,11 +80,16 @@ namespace plcsim
 				   new System.Windows.Size(dlg.PrintableAreaWidth, dlg.PrintableAreaHeight));
 
 				// The paginator is disposed once the document has been sent.
-				using(dp)
-					dlg.PrintDocument(dp, Sim.Lng.GetString("PrintTitle"));
-
-				Sim.IsPrinting = false;
-				Sim.Editor = this;
+				try
+				{
+					using(dp)
+						dlg.PrintDocument(dp, Sim.Lng.GetString("PrintTitle"));
+				}
+				finally
+				{
+					Sim.IsPrinting = false;
+					Sim.Editor = this;
+				}
 			}
 		}
 	}
