@@ -288,9 +288,10 @@ namespace plcsim
 		diag.Filter = Sim.Lng.GetString("PLCprogram") + " (*.lwplc)|*.lwplc";
 		if (diag.ShowDialog().Value)
 		{
+			Stream f = null;
 			try
 			{
-				Stream f = diag.OpenFile();
+				f = diag.OpenFile();
 				// i stays outside the loop so the check below can tell a full header match from an
 				// early return.
 				int i;
@@ -340,6 +341,12 @@ namespace plcsim
 			catch (Exception Ex)
 			{
 				Sim.DisplayException(Ex);
+			}
+			finally
+			{
+				// Also where the header is rejected or its read throws.
+				if (f != null)
+					f.Close();
 			}
 		}
 		// Runs in every case, including a cancelled dialog and a rejected header.
