@@ -1307,8 +1307,9 @@ namespace plcsim
                     datatype type = getDatatype(readvariables);
                     string name = readvariables.readString();
 
-                    // A variable is created only if its type and name were read without error.
-                    if ((readvariables.status & 1) == 0) // No error
+                    // A variable is created only if its type and name were read without error. The
+                    // status can't tell, as an error of an earlier variable stays set in it.
+                    if (type != null && name != "")
                     {
                         IO var = type.createIO(name, Owner);
 

@@ -161,12 +161,13 @@ namespace plcsim.tests
             }
             Assert.Empty(sim.GlobalVariables);
 
-            using (plfile_load f = new plfile_load_string("{ bool \"x\" { IO_related real physical Input 3 } }"))
+            using (plfile_load f = new plfile_load_string("{ bool \"x\" { IO_related real physical Input 3 } bool \"y\" { } }"))
             {
                 sim.load_symbols(sim.GlobalVariables, f, null);
                 Assert.Contains("Error in file: Unknown datatype real.", f.errorText);
             }
             Assert.Null(sim.GlobalVariables[0].RelatedIO);
+            Assert.Equal("y", sim.GlobalVariables[1].Name);
 
             using (plfile_load f = new plfile_load_string("{ name \"P\" speed 3 }"))
             {
