@@ -527,7 +527,14 @@ namespace plcsim
 
 	private void Menu_Transfer_Click(object sender, RoutedEventArgs e)
 	{
-		Sim.Current_transferRoutine.Transfer();
+		try
+		{
+			Sim.Current_transferRoutine.Transfer();
+		}
+		catch (Exception Ex)
+		{
+			Sim.DisplayException(Ex);
+		}
 	}
     }
 }
