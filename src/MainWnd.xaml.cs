@@ -365,7 +365,7 @@ namespace plcsim
 			try
 			{
 				// FileMode.Create truncates an existing file before the header is written.
-				Stream f = (Stream)new FileStream(sim.FileName, FileMode.Create, FileAccess.Write);
+				Stream f = new FileStream(sim.FileName, FileMode.Create, FileAccess.Write);
 				// The header is written raw, outside the filter chain, so Open can check it before
 				// building that chain.
 				for (int i = 0; i < 6; i++)
