@@ -1222,23 +1222,23 @@ namespace plcsim
                         {
                             while (loadprog.findNext())
                             {
-                                string modeName = loadprog.readId();
-                                lang_type mode = null;
-                                foreach (lang_type mod in language_types)
+                                string languageId = loadprog.readId();
+                                lang_type language = null;
+                                foreach (lang_type languageType in language_types)
                                 {
-                                    if (mod.Id == modeName)
+                                    if (languageType.Id == languageId)
                                     {
-                                        mode = mod;
+                                        language = languageType;
                                         break;
                                     }
                                 }
 
                                 // A program in an unknown language is reported and not added.
-                                if (mode == null)
-                                    loadprog.error(Lng.GetString("Err_LoadUnknown") + " " + string.Format(Lng.GetString("Err_LoadUnknownPLCLanguage"), modeName));
+                                if (language == null)
+                                    loadprog.error(Lng.GetString("Err_LoadUnknown") + " " + string.Format(Lng.GetString("Err_LoadUnknownPLCLanguage"), languageId));
                                 else
                                 {
-                                    prg prg = new prg(mode);
+                                    prg prg = new prg(language);
                                     prg.load(loadprog);
                                     prgs.Add(prg);
                                 }
