@@ -1046,8 +1046,8 @@ namespace plcsim
             if (hwConfig)
             {
                 bool hasConfig = false;
-                foreach (HWslot SW in hwslots)
-                    if (SW.Module != null)
+                foreach (HWslot slot in hwslots)
+                    if (slot.Module != null)
                     {
                         hasConfig = true;
                         break;
@@ -1060,14 +1060,14 @@ namespace plcsim
                     f.writeId("hwconfig");
                     using (plfile_save savefile = f.startBlock())
                     {
-                        foreach (HWslot SW in hwslots)
-                            if (SW.Module != null)
+                        foreach (HWslot slot in hwslots)
+                            if (slot.Module != null)
                             {
-                                savefile.writeUI32(SW.slotNr);
-                                savefile.writeId(SW.Module.Type.TypeId);
-                                using (plfile_save SWblock = savefile.startBlock())
+                                savefile.writeUI32(slot.slotNr);
+                                savefile.writeId(slot.Module.Type.TypeId);
+                                using (plfile_save moduleBlock = savefile.startBlock())
                                 {
-                                    SW.Module.save(SWblock);
+                                    slot.Module.save(moduleBlock);
                                 }
                             }
                     }
@@ -1091,9 +1091,9 @@ namespace plcsim
                 f.writeId("tasks");
                 using (plfile_save save_tasks = f.startBlock())
                 {
-                    foreach (task tskl in tasks)
+                    foreach (task tsk in tasks)
                     {
-                        tskl.save(save_tasks);
+                        tsk.save(save_tasks);
                     }
                 }
             }
@@ -1132,8 +1132,8 @@ namespace plcsim
             OriginalTestId = "";
 
             // Slots stay as configured by Init; only their modules are removed.
-            foreach (HWslot SW in hwslots)
-                SW.Module = null;
+            foreach (HWslot slot in hwslots)
+                slot.Module = null;
         }
 
         // Loads values from a file
