@@ -1169,7 +1169,7 @@ namespace plcsim
                         using (plfile_load rd = f.startBlock(false))
                         {
                             if (!hwConfig)
-                                rd.error(Lng.GetString("Err_LoadNoWHConfig"));
+                                rd.error(Lng.GetString("Err_LoadNoHWConfig"));
 
                             while (rd.findNext())
                             {
