@@ -91,13 +91,13 @@ namespace plcsim
 
                             // throwOnError is true and the name match is case-sensitive. A missing
                             // Main type throws and is handled by the catch below.
-                            Type myType = dll.GetType("plcsim." + initName + ".Main", true, false);
-                            PLCsimPlugin myClass = (PLCsimPlugin)Activator.CreateInstance(myType, new object[] { this, b });
+                            Type pluginType = dll.GetType("plcsim." + initName + ".Main", true, false);
+                            PLCsimPlugin plugin = (PLCsimPlugin)Activator.CreateInstance(pluginType, new object[] { this, b });
 
                             // A plugin that set error bit 0 while reading its block is dropped,
                             // even though its constructor has already run.
                             if (((b.status & 1) == 0))
-                                plugins.Add(myClass);
+                                plugins.Add(plugin);
                         }
                         catch (Exception e)
                         {
