@@ -38,19 +38,19 @@ namespace plcsim
         void SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             // With no slot selected the type list has nothing to apply to.
-            HWslot s = (HWslot)owner.slots.SelectedItem;
+            HWslot slot = (HWslot)owner.slots.SelectedItem;
 
-            if (s == null)
+            if (slot == null)
                 return;
 
-            HWmodule_type t = (HWmodule_type)list.SelectedItem;
-            HWmodule_type t1 = s.Module == null ? null : s.Module.Type;
+            HWmodule_type selectedType = (HWmodule_type)list.SelectedItem;
+            HWmodule_type moduleType = slot.Module == null ? null : slot.Module.Type;
 
-            if (t != t1)
+            if (selectedType != moduleType)
             {
                 // Picking the type the slot already holds does nothing, so the existing module and
                 // its settings survive a reselection; a null selection clears the slot.
-                s.Module = t == null ? null : t.create(s);
+                slot.Module = selectedType == null ? null : selectedType.create(slot);
             }
 
             updateTools();
