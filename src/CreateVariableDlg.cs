@@ -48,12 +48,12 @@ namespace plcsim
 
 			// The requested type always comes first. The t != Type check keeps it from being
 			// listed twice.
-			List<datatype> L = new List<datatype>();
-			L.Add(Type);
+			List<datatype> typeList = new List<datatype>();
+			typeList.Add(Type);
 			foreach (datatype t in Type.Sim.Datatypes)
 				if ((t != Type) && t.canGetAlternateIO(Type))
-					L.Add(t);
-			types = L;
+					typeList.Add(t);
+			types = typeList;
 			// types is an auto-property that raises nothing itself, so bindings are told here.
 			OnPropertyChanged("types");
 
